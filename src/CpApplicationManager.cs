@@ -11,8 +11,6 @@ using PsCommon;
 using CpTesterPlatform.CpTStepFncBase.BaseClass;
 using PsKGaudi.Common;
 using System.Collections.Concurrent;
-using CpTesterPlatform.CpApplication.DocManager;
-using CpTesterPlatform.CpApplication.Factory;
 
 
 using StationId = System.Int32;

@@ -1,6 +1,5 @@
 using CpTesterPlatform.CpTStepFncBase.BaseClass;
 using LanguageExt;
-using PsKGaudi.Parser.PsCSTPParser.PsCSTPStruct;
 using System;
 using System.Collections.Generic;
 using System.Threading;

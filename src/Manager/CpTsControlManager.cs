@@ -114,7 +114,7 @@ namespace CpTesterPlatform.CpApplication.Manager
                 CONDITION_LINK current = ConditionList;
                 CONDITION_LINK parent = ConditionList;
 
-                for (var i = 0; i < tsMng.TStepList.Count; i += 1)
+                for (var i = 0; i < tsMng.LstTestSteps.Count; i += 1)
                 {
                     var cTsShell = tsMng.getTStepByIndex(i);
                     if ((cTsShell.TStepPro.nFNo == fn.wh || cTsShell.TStepPro.nFNo == fn.re || cTsShell.TStepPro.nFNo == fn.If)

@@ -1,10 +1,10 @@
 using CpCommon;
-using CpTStepFncBase.BaseClass;
+using CpTesterPlatform.CpTStepFncBase.BaseClass;
 using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
-using CpTStepFncBase.Interface;
+using CpTesterPlatform.CpTStepFncBase.Interface;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;
@@ -239,7 +239,7 @@ namespace CpTesterPlatform.CpLogUtil
 
                     // Fixed Measuring elapsed time to TestStep's SpendTime()
                     if (tsFunc is IPRINTOUT)
-                        rowData[(int)UiCpDefineEnumTsCsvLogHeader.SPENT_TIME] = tsFunc.ResultLog.SpendTime.ToString();
+                        rowData[(int)UiCpDefineEnumGridViewTStepMeasuringLog.SPENT_TIME] = tsFunc.ResultLog.SpendTime.ToString();
 
                     // rowData is already indexed above for IPRINTOUT steps, so a null array from
                     // such a step throws before this check and fails the whole build.
