@@ -120,8 +120,8 @@ namespace CpTesterPlatform.CpApplication.Manager
                     if ((cTsShell.TStepPro.nFNo == fn.wh || cTsShell.TStepPro.nFNo == fn.re || cTsShell.TStepPro.nFNo == fn.If)
                         && (cTsShell.TStepPro.eFunctionType == FunctionType.NORMAL_FUNCTION))
                     {
-                        // The same node object is used for the next opener, so one node can end up
-                        // as both parent and child of itself; LinkTerminated marks such nodes.
+                        // Each opener gets a node of its own under the enclosing one.
+                        current = new CONDITION_LINK();
                         current.Parent_Link = parent;
                                                 
                         parent.Children_Links.Add(current);
