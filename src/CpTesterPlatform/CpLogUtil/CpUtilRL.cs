@@ -475,14 +475,15 @@ namespace CpTesterPlatform.CpLogUtil
         private static void ProcLogHdrInfo(string sdata, ref CpLogHeader logHdrRead)
         {
             // The header name is the text before the first colon; the value is split with a limit
-            // of 2 so colons inside the value, for example in a path, stay intact.
+            // of 2 so colons inside the value, for example in a path, stay intact, and the space
+            // that ToCsv writes after the colon is trimmed.
             string strHeaderType = sdata.Split(':')[0];
             PropertyInfo hdrPropInfo = logHdrRead.GetType().GetProperties()
                 .Where(x => x.Name == strHeaderType).FirstOrDefault();
 
             if (hdrPropInfo != null)
             {
-                string value = sdata.Split(new[] { ':' }, 2)[1];
+                string value = sdata.Split(new[] { ':' }, 2)[1].Trim();
                 Type typeHartBeat = hdrPropInfo.GetType();
 
                 var returnedData = GetConvertedValue(value, hdrPropInfo);
@@ -595,9 +596,8 @@ namespace CpTesterPlatform.CpLogUtil
             string givenDateTime = "")
         {
             DateTime dtNow = DateTime.Now;
-            // A given time must match yyyyMMddHHmmss, for example 20240131235959. When parsing
-            // fails, TryParseExact sets dtNow to DateTime.MinValue, not to the current time, so
-            // paths and names then carry year 0001.
+            // A given time must match yyyyMMddHHmmss, for example 20240131235959; when parsing
+            // fails the current time is used.
             if (givenDateTime != string.Empty)
             {
                 string dateTimeInputFormat = "yyyyMMddHHmmss";
@@ -606,6 +606,7 @@ namespace CpTesterPlatform.CpLogUtil
                 {
                     UtilTextMessageEdits.UtilTextMsgToConsole($"Failed to parse the given date time string {{.{givenDateTime}}}.", ConsoleColor.Red, CpDefineEnumDebugPrintLogLevel.DLV1);
                     UtilTextMessageEdits.UtilTextMsgToConsole($"We will use the time as Now.", ConsoleColor.Red, CpDefineEnumDebugPrintLogLevel.DLV1);
+                    dtNow = DateTime.Now;
                 }
             }
 
