@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
 using CpCommon.ResultLog;
 using CpTesterPlatform.CpApplication;
 using CpTesterPlatform.CpApplication.Manager;
@@ -102,7 +103,7 @@ namespace CpApplication.Tests
         }
 
         [Fact]
-        public void SavesAWholeTestLog()
+        public async Task SavesAWholeTestLog()
         {
             string strLogDir = TestFiles.TempDir();
             var app = new CpApplicationManager(TestFiles.Config(x => x.Element("ApplicationInfo").Element("GlobalPath").Element("SaveLogPath").Value = strLogDir));
@@ -123,7 +124,7 @@ namespace CpApplication.Tests
             Assert.Equal("20261213_101500", hdrRead.ST_TIME);
             Assert.Equal("PASS", hdrRead.RESULT);
 
-            string strAsync = CpUtilRl.SaveMeasuringLogAsync(app, stn, new CpLogHeader(), CpSystemStatus.FAIL, false, "20261214101500").Result;
+            string strAsync = await CpUtilRl.SaveMeasuringLogAsync(app, stn, new CpLogHeader(), CpSystemStatus.FAIL, false, "20261214101500");
             Assert.EndsWith("20261214101500_Unknown_9001270003_V1_1_FAIL.CpLog", strAsync);
             using (var archive = ZipFile.OpenRead(strAsync))
                 Assert.Single(archive.Entries);
