@@ -11,7 +11,7 @@ namespace CpTesterPlatform.CpApplication.CpApplicationIntrf
 
     public interface ITsManager
     {
-        List<CpTsShell> LstTestSteps { get; set; }
+        List<CpTsShell> LstTestSteps { get; }
         CpTsShell getTStepByIndex(int nIndexInList);
     }
 
