@@ -70,12 +70,11 @@ namespace CpTesterPlatform.CpApplication
 
         public string GetStnTestListPath(int nStnId)
         {
-            // An unknown station id gives null here, which is not string.Empty, so the path prefix
-            // is still returned with nothing appended.
+            // An unknown station id gives null here, which like an empty file name means "no test
+            // list"; any other name is appended straight to the test-list folder with no separator
+            // added.
             string strFilename = GetStation(nStnId)?.FileName;
-            // Only an empty file name means "no test list"; any other name is appended straight to
-            // the test-list folder with no separator added.
-            if (strFilename == string.Empty) return string.Empty;
+            if (string.IsNullOrEmpty(strFilename)) return string.Empty;
             else
                 return CnfApp.AppConfigure.GetTestlistPath() + strFilename;
 
@@ -84,7 +83,7 @@ namespace CpTesterPlatform.CpApplication
         public string GetStnTestListDevMapPath(int nStnId)
         {
             string strFilename = GetStation(nStnId)?.DevMapFileName;
-            if (strFilename == string.Empty) return string.Empty;
+            if (string.IsNullOrEmpty(strFilename)) return string.Empty;
             else
                 return CnfApp.AppConfigure.GetTestlistPath() + strFilename;
 

@@ -15,7 +15,7 @@ namespace CpApplication.Tests
         {
             string strPath = Path.Combine(TestFiles.TempDir(), "adapter.cnf");
             File.WriteAllLines(strPath, new[] { "# adapter of the test board", ":ADAPTER-START", "MSL1 P12 BP.x07",
-                "MSL2  P13\tBP.x02", "", "MK1 K3 BP.x03", "SK2 K4 BP.x04", "FGN1 F1 BP.x05", ":ADAPTER-ENDE" });
+                "MSL2  P13\tBP.x02", "", "MK1 K3 BP.x03", "SK2 K4 BP.x04", "FGN1 F1+ BP.x05", ":ADAPTER-ENDE" });
             return strPath;
         }
 
@@ -33,6 +33,7 @@ namespace CpApplication.Tests
             Assert.Equal(new[] { "NONE", "NONE", "MK", "SK", "FGN" }, lstAdt.ConvertAll(x => x.AdtMuxType.ToString()));
             Assert.Equal("P13", lstAdt[1].AdtPinName.RawString);
             Assert.Equal("BP.x02", lstAdt[1].AdtBpAddress.RawString);
+            Assert.Equal("F1+", lstAdt[4].AdtPinName.RawString);
             Assert.Equal(ControBlockProperty.VCC_EVCC, lstAdt[0].CtrBlockProperty);
 
             Assert.Null(cbMng.getAdapterCnfByMslUnitWithPinNum("MSL2"));

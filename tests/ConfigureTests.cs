@@ -91,6 +91,12 @@ namespace CpApplication.Tests
             Assert.Equal("9001270005", stn.TestListCondition.P_TTNR);
             Assert.True(stn.TestListCondition.RepeatTest);
             Assert.Empty(stn.DevList);
+
+            XmlNode nodeTcUser = xmlDoc.CreateElement("TcConfigure");
+            cnfApp.StationConfigure[0].TestListCondition.XmlSaveData(xmlDoc, ref nodeTcUser);
+            var tcUser = CpTcConfigure.xmlLoadData(XElement.Parse(nodeTcUser.OuterXml));
+            Assert.Equal("12", tcUser.UserTestConfigure["U1"].Value);
+            Assert.Equal(1000, tcUser.FailRepeatConfigure["9001270003"].TurnBackTargetStep);
         }
 
         [Fact]

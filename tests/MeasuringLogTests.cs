@@ -55,6 +55,12 @@ namespace CpApplication.Tests
             Assert.Equal(0.5, CpUtilRl.GetDeviation(dtLog.Rows[0]));
             Assert.Equal(0, CpUtilRl.GetDeviation(dtLog.Rows[1]));
             Assert.Null(CpUtilRl.LoadTestLogFromFile(strDir + "missing.csv", out hdrRead));
+
+            ((ClsRlMeasuring)tsMng.LstTestSteps[6].ResultLog).MeasuredValue = "5\" display";
+            Assert.True(CpUtilRl.exportMeasuringLogAsCSV(strDir, "quote.csv", tsMng.LstTestSteps, header));
+            Assert.Equal("\"5\"\" display\"", CpUtilRl.LoadTestLogFromFile(strDir + "quote.csv", out hdrRead).Rows[2][(int)UiCpDefineEnumGridViewTStepMeasuringLog.VAL]);
+            Assert.False(CpUtilRl.exportMeasuringLogAsCSV(strDir, "none.csv", tsMng.LstTestSteps, null));
+            Assert.False(File.Exists(strDir + "none.csv"));
         }
 
         [Fact]
@@ -98,7 +104,7 @@ namespace CpApplication.Tests
             Assert.False(Directory.Exists(Path.Combine(strDir, "bin")));
 
             CpUtilRl.InitMeasuredData(Path.Combine(strDir, "bin.dat"));
-            Assert.Equal(8 * 6, new FileInfo(Path.Combine(strDir, "bin", "1020.bin")).Length);
+            Assert.Equal(8 * 7 + 3 + 2, new FileInfo(Path.Combine(strDir, "bin", "1020.bin")).Length);
             Assert.Single(Directory.GetFiles(Path.Combine(strDir, "bin")));
         }
 
@@ -123,6 +129,7 @@ namespace CpApplication.Tests
             Assert.Equal(3, dtLog.Rows.Count);
             Assert.Equal("20261213_101500", hdrRead.ST_TIME);
             Assert.Equal("PASS", hdrRead.RESULT);
+            Assert.Null(CpUtilRl.LoadTestLogFromCpLogFile(strCpLog, strName + ".txt", out hdrRead));
 
             string strAsync = await CpUtilRl.SaveMeasuringLogAsync(app, stn, new CpLogHeader(), CpSystemStatus.FAIL, false, "20261214101500");
             Assert.EndsWith("20261214101500_Unknown_9001270003_V1_1_FAIL.CpLog", strAsync);

@@ -30,7 +30,7 @@ namespace CpApplication.Tests
             gvMng.ModifyData("&X", new CpGlbVarBase("3"));
             Assert.Equal("3", gvMng.GetValue("&X").RawValue);
             Assert.Throws<ArgumentException>(() => gvMng.AddKeyData("&X", new CpGlbVarBase("4")));
-            Assert.Equal(2, new CpGvManager(new[] { "&A", "&B", "&A", "&C" }).Count);
+            Assert.Equal(3, new CpGvManager(new[] { "&A", "&B", "&A", "&C" }).Count);
         }
 
         [Fact]
@@ -89,7 +89,11 @@ namespace CpApplication.Tests
             Assert.Equal(1050, tsMng.TsTargetEndNum);
             var noBreak = TestLists.Build();
             noBreak.ListTestStep.RemoveAt(5);
-            Assert.Equal(6, new CpTsManager(noBreak).TsTargetEndNum);
+            var tsNoBreak = new CpTsManager(noBreak);
+            Assert.Equal(1060, tsNoBreak.TsTargetEndNum);
+            Assert.False(tsNoBreak.isFinished(0));
+            tsNoBreak.setTsRange(1000);
+            Assert.Equal(1060, tsNoBreak.TsTargetEndNum);
 
             var dtSteps = tsMng.getTStepDataTable();
             Assert.Equal(Enum.GetNames(typeof(UiCpDefineEnumGridViewTestStep)), dtSteps.Columns.Cast<System.Data.DataColumn>().Select(x => x.ColumnName));

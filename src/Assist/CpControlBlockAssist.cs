@@ -91,7 +91,7 @@ namespace CpTesterPlatform.CpApplication.Assist
         {
             var result = ExceptionHandler.TryFunc(() =>
             {
-                Encoding ecd = Encoding.UTF7;
+                Encoding ecd = Encoding.UTF8;
                 System.Diagnostics.Stopwatch sp = new System.Diagnostics.Stopwatch();
                 sp.Start();
                 string strTmp = string.Empty;

@@ -105,10 +105,10 @@ namespace CpTesterPlatform.CpApplication.Configure
 
 
             XmlNode nodeParserLastBuildDate = xmlDoc.CreateNode(XmlNodeType.Element, "ParserLastBuildDate", "");
-            // The saved date is taken from the file on disk, not the loaded value. If the file is
-            // absent, FileInfo.LastWriteTime reports a fixed placeholder date rather than
-            // throwing.
-            var dtLastBuildDate = new FileInfo(ParserDllFile).LastWriteTime;
+            // The saved date is taken from the file under the base directory, as checkResources
+            // finds it, not the loaded value. If the file is absent, FileInfo.LastWriteTime
+            // reports a fixed placeholder date rather than throwing.
+            var dtLastBuildDate = new FileInfo(AppDomain.CurrentDomain.BaseDirectory + ParserDllFile).LastWriteTime;
             nodeParserLastBuildDate.InnerText = dtLastBuildDate.ToString(ClsGlobalStringForGeneral.FORMAT_DATE_TIME);
             xmlNodePrt.AppendChild(nodeParserLastBuildDate);
 
@@ -121,7 +121,7 @@ namespace CpTesterPlatform.CpApplication.Configure
 
 
             XmlNode nodeFunctionExeLastBuildDate = xmlDoc.CreateNode(XmlNodeType.Element, "FunctionExeLastBuildDate", "");
-            var dtFileLastBuildDate = new FileInfo(FuncExeDllFile).LastWriteTime;
+            var dtFileLastBuildDate = new FileInfo(AppDomain.CurrentDomain.BaseDirectory + FuncExeDllFile).LastWriteTime;
             nodeFunctionExeLastBuildDate.InnerText = dtFileLastBuildDate.ToString(ClsGlobalStringForGeneral.FORMAT_DATE_TIME);
             xmlNodePrt.AppendChild(nodeFunctionExeLastBuildDate);
 

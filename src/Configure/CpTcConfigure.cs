@@ -327,8 +327,8 @@ namespace CpTesterPlatform.CpApplication.Configure
         }
 
         /// <summary>
-        /// Writes the scalar fields only; UserConfigure and FailRepeatConfigure entries are not
-        /// saved. Failures are logged, and any elements already appended stay in the parent.
+        /// Writes the fields and the UserConfigure and FailRepeatConfigure entries as xmlLoadData
+        /// reads them. Failures are logged, and any elements already appended stay in the parent.
         /// </summary>
         public void XmlSaveData(XmlDocument xmlDoc, ref XmlNode xmlNodePrt)
         {
@@ -409,6 +409,30 @@ namespace CpTesterPlatform.CpApplication.Configure
                 XmlNode nodePressure = xmlDoc.CreateNode(XmlNodeType.Element, "Pressure", "");
                 nodePressure.InnerText = Pressure;
                 xmlNodePrt.AppendChild(nodePressure);
+
+                XmlNode nodeUserCfg = xmlDoc.CreateNode(XmlNodeType.Element, "UserConfigure", "");
+                foreach (var cfgItem in UserTestConfigure.Values)
+                {
+                    XmlElement nodeUnitCfg = xmlDoc.CreateElement("UnitCfg");
+                    nodeUnitCfg.SetAttribute("CfgID", cfgItem.CfgID);
+                    nodeUnitCfg.SetAttribute("Name", cfgItem.Name);
+                    nodeUnitCfg.SetAttribute("Value", cfgItem.Value);
+                    nodeUnitCfg.SetAttribute("Desc", cfgItem.Desc);
+                    nodeUserCfg.AppendChild(nodeUnitCfg);
+                }
+                xmlNodePrt.AppendChild(nodeUserCfg);
+
+                XmlNode nodeFailRepeat = xmlDoc.CreateNode(XmlNodeType.Element, "FailRepeatConfigure", "");
+                foreach (var failItem in FailRepeatConfigure.Values)
+                {
+                    XmlElement nodeRepeatCondition = xmlDoc.CreateElement("RepeatCondition");
+                    nodeRepeatCondition.SetAttribute("TTNR", failItem.TTNR);
+                    nodeRepeatCondition.SetAttribute("FailRepeat", failItem.FailRepeat.ToString());
+                    nodeRepeatCondition.SetAttribute("TurnBackTargetStep", failItem.TurnBackTargetStep.ToString());
+                    nodeRepeatCondition.SetAttribute("RepeatTime", failItem.RepeatTime.ToString());
+                    nodeFailRepeat.AppendChild(nodeRepeatCondition);
+                }
+                xmlNodePrt.AppendChild(nodeFailRepeat);
 
 
 

@@ -22,10 +22,10 @@ namespace CpTesterPlatform.CpApplication.Manager
             ExceptionHandler.TryAction(() => {
                 foreach (string StrVar in arstrGlbVariables)
                 {
-                    // Every declared variable starts with the value "0"; a duplicate name throws
-                    // and is swallowed by TryAction, so the remaining names are not added.
+                    // Every declared variable starts with the value "0"; a duplicate name is
+                    // declared once.
                     CpGlbVarBase value = new CpGlbVarBase("0");
-                    base.Add(StrVar, value);
+                    base[StrVar] = value;
                 }
 
             });

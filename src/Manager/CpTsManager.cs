@@ -122,9 +122,9 @@ namespace CpTesterPlatform.CpApplication.Manager
             TsTargetStartNum = 1000;
             var breakfn =
             LstTestSteps.Find(x => (x.Core.STDIxdalinName == "BREAK"));
-            // The end is the number of the first BREAK step; without one the list count is used,
-            // which is a count rather than a step number.
-            TsTargetEndNum = (null != breakfn) ? breakfn.StepNum : LstTestSteps.Count;
+            // The end is the number of the first BREAK step; without one it is the number of the
+            // last step, or 0 for an empty list.
+            TsTargetEndNum = (null != breakfn) ? breakfn.StepNum : LstTestSteps.LastOrDefault()?.StepNum ?? 0;
         }
 
         public DataTable getTStepDataTable()
@@ -237,7 +237,7 @@ namespace CpTesterPlatform.CpApplication.Manager
                 if (nTsNumEnd == -1) /* Default End of TS Range */
                 {
                     var breakfn = LstTestSteps.Find(x => (x.Core.STDIxdalinName == "BREAK"));
-                    TsTargetEndNum = (null != breakfn) ? breakfn.StepNum : LstTestSteps.Count;
+                    TsTargetEndNum = (null != breakfn) ? breakfn.StepNum : LstTestSteps.LastOrDefault()?.StepNum ?? 0;
                 }
                 else TsTargetEndNum = nTsNumEnd;
             });

@@ -60,8 +60,8 @@ namespace CpTesterPlatform.CpLogUtil
                     if (iIdx < 1000)
                         continue;
 
-                    // A field holding a comma is wrapped in quotes, but quotes already inside it
-                    // are not escaped, so a value containing a quote can break the row on reload.
+                    // A field holding a comma or a quote is wrapped in quotes, with its own quotes
+                    // doubled, so every row holds quotes in pairs on reload.
                     var fields = row.ItemArray.Select(field => field.ToString().WrapInQuotesIfContains(","));
                     resultBuilder.AppendLine(string.Join(",", fields));
                 }
@@ -72,7 +72,7 @@ namespace CpTesterPlatform.CpLogUtil
 
         public static string WrapInQuotesIfContains(this string inString, string inSearchString)
         {
-            return inString.Contains(inSearchString) ?  "\"" + inString + "\"" : inString;
+            return inString.Contains(inSearchString) || inString.Contains("\"") ?  "\"" + inString.Replace("\"", "\"\"") + "\"" : inString;
         }
 
         private static void ProcessMeasuringDataImport(MemoryStream memStream, string strTrgObj, out List<double> data, out long dStartIndex, out long dEndIndex, out double dDevSamplingRate, out double dTrgValue, out string strXAxisUnit, out string strYAxisUnit)
@@ -187,6 +187,8 @@ namespace CpTesterPlatform.CpLogUtil
             return ExceptionHandler.TryAction(() =>
             {
                 string strCSVDatas = buildMeasuringLogAsCSVString(strPath, strFileName, lstTestSteps, rlHeader);
+                if (strCSVDatas == string.Empty)
+                    throw new InvalidDataException("Failed to build the measuring log.");
 
                 // Make a log path if it is not existed.
                 if (!Directory.Exists(strPath))
@@ -238,19 +240,18 @@ namespace CpTesterPlatform.CpLogUtil
                     string[] rowData = tsFunc.CreateMeasuringLogString();
 
                     // Fixed Measuring elapsed time to TestStep's SpendTime()
-                    if (tsFunc is IPRINTOUT)
+                    if (tsFunc is IPRINTOUT && rowData != null)
                         rowData[(int)UiCpDefineEnumGridViewTStepMeasuringLog.SPENT_TIME] = tsFunc.ResultLog.SpendTime.ToString();
 
-                    // rowData is already indexed above for IPRINTOUT steps, so a null array from
-                    // such a step throws before this check and fails the whole build.
+                    // A step without a log row is left out.
                     if(rowData != null) dtbl.Rows.Add(rowData);
                 }
 
                 return dtbl.ToCsv(true);
             });
 
-            // On any exception an empty string is returned, and exportMeasuringLogAsCSV then
-            // writes an empty file rather than failing.
+            // On any exception an empty string is returned, which exportMeasuringLogAsCSV reports
+            // as a failure without writing a file.
             return csvInstance.Succeeded ? csvInstance.Result : string.Empty;
         }
 
@@ -285,6 +286,9 @@ namespace CpTesterPlatform.CpLogUtil
                             writer.Write((double)crtMeasuring.TrgStartIndex);
                             writer.Write((double)crtMeasuring.TrgEndIndex);
                             writer.Write((double)crtMeasuring.SamplingRate);
+                            writer.Write((double)crtMeasuring.TrgValue);
+                            writer.Write(crtMeasuring.XAxisUnit);
+                            writer.Write(crtMeasuring.YAxisUnit);
 
                             foreach (double dData in measuringData)
                             {
@@ -560,6 +564,12 @@ namespace CpTesterPlatform.CpLogUtil
             DataTable dtMeasuringLogger = new DataTable();
 
             MemoryStream cpLogMemStream = CpLogCompUtil.OpenCompressWithoutUnzip(strFilePath, strTargetFileName);
+            // An archive without the entry gives no log and no header.
+            if (cpLogMemStream == null)
+            {
+                logHdr = null;
+                return null;
+            }
             // The reader is not disposed here; it and the memory stream stay open until collected.
             StreamReader stream = new StreamReader(cpLogMemStream);
 
