@@ -69,7 +69,6 @@ namespace CpTesterPlatform.CpApplication.Configure
             string strFunctionExeDll = xelemRoot.Element("FunctionExeDll").Value;
 
 
-            var strPrmeLevel = xelemRoot.Element("ShowLogLevel").Value;
             // Side effect: loading sets the process-wide log level, and the text must name a
             // CpDefineEnumDebugPrintLogLevel member or Enum.Parse throws.
             UtilTextMessageEdits.PrintLogLevel = (CpDefineEnumDebugPrintLogLevel)Enum.Parse(typeof(CpDefineEnumDebugPrintLogLevel), xelemRoot.Element("ShowLogLevel").Value);
@@ -160,7 +159,7 @@ namespace CpTesterPlatform.CpApplication.Configure
             {
                 // Paths are joined by plain concatenation, so the stored file names must be
                 // relative to the base directory without a leading separator.
-                var strBase = AppDomain.CurrentDomain.BaseDirectory + "";
+                var strBase = AppDomain.CurrentDomain.BaseDirectory;
                 var strCheckPath = (strBase + ParserDllFile);
 
                 if (!File.Exists(strCheckPath))

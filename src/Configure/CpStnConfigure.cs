@@ -60,7 +60,7 @@ namespace CpTesterPlatform.CpApplication.Configure
             // parsed; on failure Enable stays Disable. Anything after the colon becomes SEQ_TAG,
             // so "enable:A1" gives SEQ_TAG "A1".
             List<string> vecSeqInfo = strEnable.Split(":".ToArray()).ToList();
-            bool bIsValid= Enum.TryParse(vecSeqInfo[0].ToUpper(), out enmTestSeqState);
+            Enum.TryParse(vecSeqInfo[0].ToUpper(), out enmTestSeqState);
             if (vecSeqInfo.Count > 1)
                 SEQ_TAG = vecSeqInfo[1];
 

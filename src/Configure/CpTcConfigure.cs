@@ -123,7 +123,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                 {
                     try
                     {
-                        var temppieceType = (CpTesterPlatform.CpCommon.TcType)Enum.Parse(typeof(CpTesterPlatform.CpCommon.TcType), TcType);
+                        Enum.Parse(typeof(CpTesterPlatform.CpCommon.TcType), TcType);
                     }
                     catch 
                     {
@@ -136,7 +136,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                     // The version must parse as Int16 (-32768 to 32767); empty text fails the
                     // parse.
                     try
-                    { Int16 unDut = Convert.ToInt16(Version); }
+                    { Convert.ToInt16(Version); }
                     catch
                     { strError = "Wrong version number. (ex. 1, 22, 99)"; ValidTcParms = false; }
                 }
@@ -155,7 +155,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                 {
                     try
                     {
-                        var temppieceType = (TcEFList)Enum.Parse(typeof(TcEFList), EFList);
+                        Enum.Parse(typeof(TcEFList), EFList);
                     }
                     catch
                     {
@@ -182,7 +182,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                         // yields one empty part.
                         foreach(string str in Gate1.Split('|'))
                         {
-                            TcGate tempGate = (TcGate)Enum.Parse(typeof(TcGate), str);
+                            Enum.Parse(typeof(TcGate), str);
                         }
                     }
                     catch
@@ -196,7 +196,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                     {
                         foreach(string str in Gate2.Split('|'))
                         {
-                            TcGate tempGate = (TcGate)Enum.Parse(typeof(TcGate), str);
+                            Enum.Parse(typeof(TcGate), str);
                         }
                     }
                     catch
@@ -208,7 +208,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                 if (propertyName == "StartStep")
                 {
                     try
-                    { Int32 unStep = Convert.ToInt32(StartStep); }
+                    { Convert.ToInt32(StartStep); }
                     catch
                     { strError = "Wrong step number. (ex. 1000, 2000)"; ValidTcParms = false; }
                 }
@@ -217,14 +217,14 @@ namespace CpTesterPlatform.CpApplication.Configure
                     // The repeat count and reset time must fit Int16, so a ResetTime of 40000 ms
                     // is rejected.
                     try
-                    { Int16 unNum = Convert.ToInt16(RepeatNum); }
+                    { Convert.ToInt16(RepeatNum); }
                     catch
                     { strError = "Wrong number. (ex. 1, 3, 10, 1000)"; ValidTcParms = false; }
                 }
                 if (propertyName == "ResetTime")
                 {
                     try
-                    { Int16 unTime = Convert.ToInt16(ResetTime); }
+                    { Convert.ToInt16(ResetTime); }
                     catch
                     { strError = "Wrong time(ms). (ex. 10, 1000, 3000, 5000)"; ValidTcParms = false; }
                 }

@@ -166,7 +166,7 @@ namespace CpTesterPlatform.CpApplication.Manager
             if (result.HasException)
             {
                 UtilTextMessageEdits.UtilTextMsgToConsole("Failed to make a link between 'WHILE'-'ENDWHILE' functions.", ConsoleColor.Red, CpDefineEnumDebugPrintLogLevel.NORMAL);
-                UtilTextMessageEdits.UtilTextMsgToConsole("\t- Reason : " + result.Exception.Message.ToString(), ConsoleColor.White, CpDefineEnumDebugPrintLogLevel.NORMAL);
+                UtilTextMessageEdits.UtilTextMsgToConsole("\t- Reason : " + result.Exception.Message, ConsoleColor.White, CpDefineEnumDebugPrintLogLevel.NORMAL);
                 return (false);
             }
             else

@@ -109,7 +109,7 @@ namespace CpTesterPlatform.CpLogUtil
             { 
                 // A null stream means the target entry was not found in the archive; all outputs
                 // are zeroed or emptied and false is returned.
-                MemoryStream memUnzipStream = CpLogCompUtil.OpenCompressWithoutUnzip((Stream)memStream, strTrgObj);
+                MemoryStream memUnzipStream = CpLogCompUtil.OpenCompressWithoutUnzip(memStream, strTrgObj);
                 if (memUnzipStream == null)
                 {
                     dStartIndex = 0;
@@ -285,8 +285,8 @@ namespace CpTesterPlatform.CpLogUtil
                             // Write index data.
                             writer.Write((double)crtMeasuring.TrgStartIndex);
                             writer.Write((double)crtMeasuring.TrgEndIndex);
-                            writer.Write((double)crtMeasuring.SamplingRate);
-                            writer.Write((double)crtMeasuring.TrgValue);
+                            writer.Write(crtMeasuring.SamplingRate);
+                            writer.Write(crtMeasuring.TrgValue);
                             writer.Write(crtMeasuring.XAxisUnit);
                             writer.Write(crtMeasuring.YAxisUnit);
 
@@ -324,7 +324,6 @@ namespace CpTesterPlatform.CpLogUtil
                     if (crtMeasuring == null || (crtMeasuring.MeasuredDataArray.Count <= 0)) continue;
 
                     string strMemStreamName = tsFunc.Core.StepNum + ".bin";
-                    List<double> measuringData = crtMeasuring.MeasuredDataArray;
 
                     MemoryStream memStream = CreateMeasuringDataAsBinary(tsFunc);
                     if (memStream == null) continue;
@@ -355,8 +354,8 @@ namespace CpTesterPlatform.CpLogUtil
                 // Write index data.
                 writer.Write((double)crtMeasuring.TrgStartIndex);
                 writer.Write((double)crtMeasuring.TrgEndIndex);
-                writer.Write((double)crtMeasuring.SamplingRate);
-                writer.Write((double)crtMeasuring.TrgValue);
+                writer.Write(crtMeasuring.SamplingRate);
+                writer.Write(crtMeasuring.TrgValue);
                 writer.Write(crtMeasuring.XAxisUnit);
                 writer.Write(crtMeasuring.YAxisUnit);
 
@@ -439,8 +438,7 @@ namespace CpTesterPlatform.CpLogUtil
 
             if (propInfo.PropertyType.Name == "String")
             {
-                string sVal = strValue;
-                PropInfoValue<string> CsvGridViewModel = new PropInfoValue<string>(sVal);
+                PropInfoValue<string> CsvGridViewModel = new PropInfoValue<string>(strValue);
                 return CsvGridViewModel.Result;
             }
             return null;
@@ -488,7 +486,6 @@ namespace CpTesterPlatform.CpLogUtil
             if (hdrPropInfo != null)
             {
                 string value = sdata.Split(new[] { ':' }, 2)[1].Trim();
-                Type typeHartBeat = hdrPropInfo.GetType();
 
                 var returnedData = GetConvertedValue(value, hdrPropInfo);
 
