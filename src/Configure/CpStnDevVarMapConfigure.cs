@@ -33,15 +33,15 @@ namespace CpTesterPlatform.CpApplication.Configure
         // XML 파일로 부터 얻어진 값 대입
         public static CpStnDevVarMapConfigure XmlLoadData(string strFilePath)
         {
-            CpStnDevVarMapConfigure cpTtpDevVarMap = new CpStnDevVarMapConfigure();
+            CpStnDevVarMapConfigure cpStnDevVarMap = new CpStnDevVarMapConfigure();
             XDocument xDoc = XDocument.Load(strFilePath);
             // Expects a root element named TestList. If it is missing, xeRoot is null and the next
             // call fails.
             XElement xeRoot = xDoc.Element("TestList");
 
             // 측정기
-            cpTtpDevVarMap.MeasuringDeviceMap = CpTsMsrDevVarMap.XmlLoadData(xeRoot.Element("MeasuringDeviceMap"));
-            return cpTtpDevVarMap;
+            cpStnDevVarMap.MeasuringDeviceMap = CpTsMsrDevVarMap.XmlLoadData(xeRoot.Element("MeasuringDeviceMap"));
+            return cpStnDevVarMap;
         }
     }
 

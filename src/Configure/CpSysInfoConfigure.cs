@@ -40,12 +40,12 @@ namespace CpTesterPlatform.CpApplication.Configure
 
 
         /// <summary>
-        /// strConfigueNode is an XPath expression. If it matches no node, child is null and the
+        /// strConfigureNode is an XPath expression. If it matches no node, child is null and the
         /// indexer throws.
         /// </summary>
-        public static CpSysInfoConfigure xmlLoadData(XmlDocument xmlDoc, string strConfigueNode)
+        public static CpSysInfoConfigure xmlLoadData(XmlDocument xmlDoc, string strConfigureNode)
         {
-            XmlNode child = xmlDoc.SelectSingleNode(strConfigueNode);
+            XmlNode child = xmlDoc.SelectSingleNode(strConfigureNode);
             string strTitle = child["Title"].InnerText;
             string strSystemVersion = child["SystemVersion"].InnerText;
             string strHardVersion = child["HardwareVersion"].InnerText;

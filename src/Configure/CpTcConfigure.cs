@@ -166,7 +166,7 @@ namespace CpTesterPlatform.CpApplication.Configure
                 {
                     try
                     {
-                        var temppieceType = TestCode;
+                        var strTestCode = TestCode;
                     }
                     catch
                     {
@@ -322,8 +322,8 @@ namespace CpTesterPlatform.CpApplication.Configure
             };
 
             
-            var EIsucResult = ExceptionHandler.TryFunc<CpTcConfigure>(() => { return funcXmlLoadData(); });
-            return EIsucResult.Succeeded ? EIsucResult.Result : null;
+            var tryResult = ExceptionHandler.TryFunc<CpTcConfigure>(() => { return funcXmlLoadData(); });
+            return tryResult.Succeeded ? tryResult.Result : null;
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace CpTesterPlatform.CpApplication.CpApplicationIntrf
     public interface IGvManager
     {
         CpGlbVarBase GetValue(string strVariable);
-        void SetValue(string strVariable, string strValue, CpStringFormat eForamt);
+        void SetValue(string strVariable, string strValue, CpStringFormat eFormat);
     }
 
     public interface ITsCtrlManager

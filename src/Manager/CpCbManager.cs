@@ -93,9 +93,9 @@ namespace CpTesterPlatform.CpApplication.Manager
         {
             var result = ExceptionHandler.TryFunc(() =>
             {
-                string strAdpBpAdress = ((CpAdtCnf)adtCnf).AdtBpAddress.RawString;
+                string strAdtBpAddress = ((CpAdtCnf)adtCnf).AdtBpAddress.RawString;
                 // With no '.' IndexOf gives -1, so reading starts at index 1.
-                int nRowNumber = (Convert.ToInt16(strAdpBpAdress.Substring(strAdpBpAdress.IndexOf(".") + ADTBPADD_ROW_START, ADTBPADD_ROW_LENGTH)) - INSTRUMENT_NUM_OFFSET) * CONNECTION_PAIR;
+                int nRowNumber = (Convert.ToInt16(strAdtBpAddress.Substring(strAdtBpAddress.IndexOf(".") + ADTBPADD_ROW_START, ADTBPADD_ROW_LENGTH)) - INSTRUMENT_NUM_OFFSET) * CONNECTION_PAIR;
                 return nRowNumber;
             });
 

@@ -64,24 +64,24 @@ namespace CpTesterPlatform.CpApplication.Manager
             return base[strVariable];            
         }
         
-        public void SetValue(string strVariable,object objValue, CpStringFormat eForamt)
+        public void SetValue(string strVariable,object objValue, CpStringFormat eFormat)
         {
             // equals to exexute '&MEWE=objValue' with 'SET' Keyword in bk. with eFormat 
 
-            SetGvValue(strVariable, objValue, eForamt);
+            SetGvValue(strVariable, objValue, eFormat);
         }
-        public void SetValue(string strVariable, string strValue, CpStringFormat eForamt)
+        public void SetValue(string strVariable, string strValue, CpStringFormat eFormat)
         {
             // equals to exexute '&MEWE=~Value' with 'SET' Keyword in bk. with eFormat                         
-            SetGvValue(strVariable, strValue, eForamt);
+            SetGvValue(strVariable, strValue, eFormat);
         }
         public CpGlbVarBase GetValueWithGlobalLocalAll(IGvManager gvGlobal, IGvManager gvLocal, string strVariable)
         {
             return GetGvValueWithGlobalLocalAllImpl(gvGlobal, gvLocal, strVariable);            
         }
-        public void SetValueWithGlobalLocalAll(IGvManager gvGlobal, IGvManager gvLocal, string strVariable,string strValue, CpStringFormat eForamt)
+        public void SetValueWithGlobalLocalAll(IGvManager gvGlobal, IGvManager gvLocal, string strVariable,string strValue, CpStringFormat eFormat)
         {
-            SetGvValueWithGlobalLocalAllImpl(gvGlobal, gvLocal, strVariable, strValue, eForamt);
+            SetGvValueWithGlobalLocalAllImpl(gvGlobal, gvLocal, strVariable, strValue, eFormat);
         }
         #endregion
 
@@ -117,19 +117,19 @@ namespace CpTesterPlatform.CpApplication.Manager
 
             return (result.Succeeded) ? result.Result : null;
         }
-        public static void SetGvValueWithGlobalLocalAllImpl(IGvManager gvGlobal, IGvManager gvLocal, string strVariable,string strValue, CpStringFormat eForamt)
+        public static void SetGvValueWithGlobalLocalAllImpl(IGvManager gvGlobal, IGvManager gvLocal, string strVariable,string strValue, CpStringFormat eFormat)
         {
             ExceptionHandler.TryAction(() =>
             {
                 // An empty name falls back to the variable "&MEWE".
                 if (string.IsNullOrEmpty(strVariable)) strVariable = "&MEWE";
                 if ((gvGlobal as CpGvManager).ContainsKey(strVariable))
-                    gvGlobal.SetValue(strVariable, strValue, eForamt);
+                    gvGlobal.SetValue(strVariable, strValue, eFormat);
                 else if ((gvLocal as CpGvManager).ContainsKey(strVariable))
                 {
                     // After setting a local variable it is also added to the global store; if the
                     // name already exists there, Add throws, and TryAction swallows it.
-                    gvLocal.SetValue(strVariable, strValue, eForamt);
+                    gvLocal.SetValue(strVariable, strValue, eFormat);
                     (gvGlobal as CpGvManager).Add(strVariable, gvLocal.GetValue(strVariable));
                 }
                 else
@@ -219,7 +219,7 @@ namespace CpTesterPlatform.CpApplication.Manager
 
             return (result.Succeeded) ? result.Result : null;
         }
-        public bool SetGvValue(string strVariable, object objValue, CpStringFormat eForamt)
+        public bool SetGvValue(string strVariable, object objValue, CpStringFormat eFormat)
         {
             var result = ExceptionHandler.TryFunc<bool>(() =>
             {
@@ -229,7 +229,7 @@ namespace CpTesterPlatform.CpApplication.Manager
                 if (TryGetValue(strVariable, out glbVar))
                 {                    
                     glbVar.RawValue = objValue;
-                    glbVar.Format = eForamt;
+                    glbVar.Format = eFormat;
                     this[strVariable] = glbVar;
                     return true;
                 }

@@ -54,23 +54,23 @@ namespace CpTesterPlatform.CpApplication.Manager
             /// </summary>
             public CONDITION_LINK FindChildrenLink(int nStepNum, CONDITION_LINK parentLink)
             {
-                CONDITION_LINK childLink1 = (parentLink != null) ? parentLink.Children_Links.Where(x => x.StepNum == nStepNum).FirstOrDefault() : null;
+                CONDITION_LINK foundLink = (parentLink != null) ? parentLink.Children_Links.Where(x => x.StepNum == nStepNum).FirstOrDefault() : null;
               
                 // parentLink must not be null when no direct child matches, or the inner loop
                 // throws.
-                CONDITION_LINK result = (childLink1 != null) ? childLink1 : ((Func<CONDITION_LINK>)(() => {
-                    foreach (CONDITION_LINK childLink2 in parentLink.Children_Links)
+                CONDITION_LINK result = (foundLink != null) ? foundLink : ((Func<CONDITION_LINK>)(() => {
+                    foreach (CONDITION_LINK child in parentLink.Children_Links)
                     {
-                        CONDITION_LINK childLink = childLink2.FindChildrenLink(nStepNum, childLink2);
+                        CONDITION_LINK childLink = child.FindChildrenLink(nStepNum, child);
                         if (childLink != null)
                         {
-                            childLink1 = childLink;
+                            foundLink = childLink;
                             break;
                         }
                             
 
                     }
-                    return childLink1;
+                    return foundLink;
                 }))();
 
                 return result;

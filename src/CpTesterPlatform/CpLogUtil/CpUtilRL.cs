@@ -432,14 +432,14 @@ namespace CpTesterPlatform.CpLogUtil
             if (propInfo.PropertyType.Name == "Double")
             {
                 double dVal = Convert.ToDouble(strValue);
-                PropInfoValue<double> CsvGridViewModel = new PropInfoValue<double>(dVal);
-                return CsvGridViewModel.Result;
+                PropInfoValue<double> propInfoValue = new PropInfoValue<double>(dVal);
+                return propInfoValue.Result;
             }
 
             if (propInfo.PropertyType.Name == "String")
             {
-                PropInfoValue<string> CsvGridViewModel = new PropInfoValue<string>(strValue);
-                return CsvGridViewModel.Result;
+                PropInfoValue<string> propInfoValue = new PropInfoValue<string>(strValue);
+                return propInfoValue.Result;
             }
             return null;
         }
