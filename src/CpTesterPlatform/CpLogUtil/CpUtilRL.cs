@@ -278,24 +278,8 @@ namespace CpTesterPlatform.CpLogUtil
                         Task task = new Task(() =>
                         {
                             string strFullPath = strFolderPath + tsFunc.Core.StepNum + ".bin";
-                            List<double> measuringData = crtMeasuring.MeasuredDataArray;
-                            FileStream stream = new FileStream(strFullPath, FileMode.Create, FileAccess.Write, FileShare.None);
-                            BinaryWriter writer = new BinaryWriter(stream);
-
-                            // Write index data.
-                            writer.Write((double)crtMeasuring.TrgStartIndex);
-                            writer.Write((double)crtMeasuring.TrgEndIndex);
-                            writer.Write(crtMeasuring.SamplingRate);
-                            writer.Write(crtMeasuring.TrgValue);
-                            writer.Write(crtMeasuring.XAxisUnit);
-                            writer.Write(crtMeasuring.YAxisUnit);
-
-                            foreach (double dData in measuringData)
-                            {
-                                writer.Write(dData);
-                            }
-                            writer.Close();
-                            stream.Close();
+                            // Each file holds the same layout as an entry of the compressed data.
+                            File.WriteAllBytes(strFullPath, CreateMeasuringDataAsBinary(tsFunc).ToArray());
                         });
 
                         task.Start();
